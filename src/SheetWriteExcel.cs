@@ -29,6 +29,7 @@ using Row = DocumentFormat.OpenXml.Spreadsheet.Row;
 using Cell = DocumentFormat.OpenXml.Spreadsheet.Cell;
 using Column = DocumentFormat.OpenXml.Spreadsheet.Column;
 using Columns = DocumentFormat.OpenXml.Spreadsheet.Columns;
+using WorksheetDrawing = DocumentFormat.OpenXml.Drawing.Spreadsheet.WorksheetDrawing;
 
 namespace GarteLin.Minenor.Common.SheetExcel
 {
