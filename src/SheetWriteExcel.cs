@@ -38,9 +38,8 @@ namespace GarteLin.Minenor.Common.SheetExcel
     public class SheetWriteExcel
     {
         /// <summary>
-        /// These fields carry state from one step of an export to the next and are never reset.
-        /// rowIndex, m_realSheetcol, m_totalFlage and m_imageFlag keep growing or stay set, so a
-        /// second export on the same instance continues from the first one's values.
+        /// These fields carry state from one step of an export to the next. SheetExport sets them
+        /// back to these initial values before each export.
         /// </summary>
         bool m_CheckZipPassword = true;
         bool m_totalFlage = false;      //토탈구분
@@ -75,6 +74,13 @@ namespace GarteLin.Minenor.Common.SheetExcel
             {
                 _fpSheetObj = (AKSpreadFarPoint)SS1;
                 if (_fpSheetObj == null) return;
+
+                m_CheckZipPassword = true;
+                m_totalFlage = false;
+                m_imageFlag = false;
+                rowIndex = 1;
+                m_realSheetcol = 0;
+                strExcelPwd = String.Empty;
 
                 for (int intCols = 0; intCols < _fpSheetObj.SS.Sheets[m_ActiveSheetIndex].Columns.Count; intCols++)
                 {
@@ -115,7 +121,7 @@ namespace GarteLin.Minenor.Common.SheetExcel
                 // range wider or taller than one cell switches to the partial export.
                 if (_fpSheetObj.StartCol != _fpSheetObj.EndCol || _fpSheetObj.StartRow != _fpSheetObj.EndRow)
                 {
-                    if (_fpSheetObj.EndCol > 0 && _fpSheetObj.EndRow > -1) blSelectExport = true;
+                    if (_fpSheetObj.EndCol > -1 && _fpSheetObj.EndRow > -1) blSelectExport = true;
                 }
                 // A whole-row selection (column -1) or a whole-column selection (row -1) always
                 // exports just the selection. SelSaveExcelFile then widens the -1 side to the full
@@ -280,9 +286,8 @@ namespace GarteLin.Minenor.Common.SheetExcel
                                 {
                                     // Image cells have an empty value in the sheet, and each
                                     // picture is anchored over its cell. Anchor rows are
-                                    // zero-based, so grid row jj goes to anchor row jj + 2. That
-                                    // matches a title row plus one header row, with data starting
-                                    // at sheet row 3.
+                                    // zero-based, so below the title row and the header rows grid
+                                    // row jj goes to anchor row jj + 1 + ColumnHeaderRowCount.
                                     for (int jj = 0; jj < SS1.DataRowCnt; jj++)
                                     {
                                         Bitmap Bit = SS1.SS.Sheets[m_ActiveSheetIndex].Cells[jj, ii].Value as System.Drawing.Bitmap;
@@ -295,10 +300,11 @@ namespace GarteLin.Minenor.Common.SheetExcel
                                             // Jpeg image part type that InsertImage creates.
                                             bitmap.Save(ms, ImageFormat.Jpeg);
                                             byte[] bimagedata = ms.ToArray();
-                                            // The picture spans from (row jj + 2, column nCol) to
-                                            // (row jj + 3, column nCol + 1), which is exactly one
+                                            // The picture spans from that row and column nCol to the
+                                            // next row and column nCol + 1, which is exactly one
                                             // cell.
-                                            InsertImage(Convert.ToBase64String(bimagedata), jj + 2, nCol, jj + 3, nCol + 1);
+                                            int nHeaderRows = SS1.SS.Sheets[m_ActiveSheetIndex].ColumnHeaderRowCount;
+                                            InsertImage(Convert.ToBase64String(bimagedata), jj + 1 + nHeaderRows, nCol, jj + 2 + nHeaderRows, nCol + 1);
                                         }
                                     }
                                 }
@@ -381,12 +387,9 @@ namespace GarteLin.Minenor.Common.SheetExcel
                         string x = Convert.ToString(BaseUtil.BaseUtil.toInt(SS1.SS.Sheets[m_ActiveSheetIndex].Columns[ii].Width) / 5.95);
 
                         ColumnMitems = new List<OpenXmlAttribute>();
-                        // Each Column element covers two columns, from nStartCol + 1 to nStartCol
-                        // + 2. The next element starts on the second of these two. For example,
-                        // the first element has min 1 and max 2, and the second has min 2 and max
-                        // 3.
+                        // Each Column element covers its own column, min and max nStartCol + 1.
                         ColumnMitems.Add(new OpenXmlAttribute("min", null, (nStartCol + 1).ToString()));
-                        ColumnMitems.Add(new OpenXmlAttribute("max", null, (nStartCol + 2).ToString()));
+                        ColumnMitems.Add(new OpenXmlAttribute("max", null, (nStartCol + 1).ToString()));
                         ColumnMitems.Add(new OpenXmlAttribute("width", null, x));
                         writer.WriteStartElement(new Column(), ColumnMitems);
                         writer.WriteEndElement();
@@ -441,7 +444,7 @@ namespace GarteLin.Minenor.Common.SheetExcel
                 cell.CellValue.Text = title;
                 cell.StyleIndex = 3;
 
-                cell.CellReference = GetReferenceString(1);
+                cell.CellReference = GetReferenceString(1) + rowIndex;
                 writer.WriteElement(cell);
             }
             catch (Exception ex)
@@ -468,9 +471,9 @@ namespace GarteLin.Minenor.Common.SheetExcel
 
                         ColumnMitems = new List<OpenXmlAttribute>();
                         // The min and max rule is the same as in the selection export: each
-                        // element covers the visible position and the one after it.
+                        // element covers its own visible position.
                         ColumnMitems.Add(new OpenXmlAttribute("min", null, (nStartCol + 1).ToString()));
-                        ColumnMitems.Add(new OpenXmlAttribute("max", null, (nStartCol + 2).ToString()));
+                        ColumnMitems.Add(new OpenXmlAttribute("max", null, (nStartCol + 1).ToString()));
                         ColumnMitems.Add(new OpenXmlAttribute("width", null, strwidth));
                         writer.WriteStartElement(new Column(), ColumnMitems);
                         writer.WriteEndElement();
@@ -496,6 +499,7 @@ namespace GarteLin.Minenor.Common.SheetExcel
 
                     if (SS1.MultiHeader == null)
                     {
+                        int ncol = 0;
                         for (int ii = 0; ii < SS1.SS.Sheets[m_ActiveSheetIndex].ColumnCount; ii++)
                         {
                             if (SS1.SS.Sheets[m_ActiveSheetIndex].Columns[ii].Visible == true)
@@ -527,10 +531,10 @@ namespace GarteLin.Minenor.Common.SheetExcel
                                     cell.StyleIndex = 2;
                                 }
 
-                                // In the single-header case the reference is built from the grid
-                                // column index, counted with hidden columns included. The data
-                                // cells use the same rule.
-                                cell.CellReference = GetReferenceString(ii + 1);
+                                // Cells are placed by visible-column count, so hidden columns
+                                // leave no gap. The data cells use the same rule.
+                                cell.CellReference = GetEngString(ncol) + rowIndex;
+                                ncol = ncol + 1;
                                 writer.WriteElement(cell);
                             }
                         }
@@ -565,7 +569,7 @@ namespace GarteLin.Minenor.Common.SheetExcel
 
                                 // In the multi-header case, cells are placed by visible-column
                                 // count starting at "A", so hidden columns leave no gap.
-                                cell.CellReference = GetEngString(ncol);
+                                cell.CellReference = GetEngString(ncol) + rowIndex;
                                 ncol = ncol + 1;
 
                                 writer.WriteElement(cell);
@@ -588,12 +592,13 @@ namespace GarteLin.Minenor.Common.SheetExcel
                 for (int i = 0; i < SS1.DataRowCnt; i++)
                 {
                     // Grid row height in pixels is scaled to points. At 96 dpi one pixel is 0.75
-                    // pt, so a 20 px row gives 14.8 pt at the factor 0.74 used here.
-                    row.Height = SS1.SS.Sheets[m_ActiveSheetIndex].Rows[i].Height * 0.74;
+                    // pt, so a 20 px row gives 15 pt.
+                    row.Height = SS1.SS.Sheets[m_ActiveSheetIndex].Rows[i].Height * 0.75;
                     rowIndex = rowIndex + 1;
                     row.RowIndex = Convert.ToUInt32(rowIndex);
                     writer.WriteStartElement(row);
 
+                    int ncol = 0;
                     for (int ii = 0; ii < SS1.SS.Sheets[m_ActiveSheetIndex].ColumnCount; ii++)
                     {
                         // ActiveCol and ActiveRow must be set before reading ActiveCellType,
@@ -632,6 +637,7 @@ namespace GarteLin.Minenor.Common.SheetExcel
                                 else
                                 {
                                     strValue = BaseUtil.BaseUtil.toString(SS1.SS.Sheets[m_ActiveSheetIndex].Cells[i, ii].Value);
+                                    int nDeclength = SS1.ActiveCellType.GetHashCode() > 0 ? SS1.ActiveCellDecimalPlaces : SS1.ColumnDeclength;
                                     if (SS1.ActiveCellType.GetHashCode() > 0)
                                     {
                                         // Styles 4 to 9 are the right-aligned number formats for 0
@@ -646,14 +652,13 @@ namespace GarteLin.Minenor.Common.SheetExcel
                                     }
                                     cell.DataType = CellValues.Number;
 
-                                    // Extra decimals are cut off, not rounded. With
-                                    // ColumnDeclength 2, "12.3456" becomes "12.34". The comparison
-                                    // always uses the column's place count, even when the cell
-                                    // sets its own.
-                                    if (strValue.Contains(".") && strValue.Substring(strValue.IndexOf(".") + 1).Length > SS1.ColumnDeclength)
+                                    // Extra decimals are cut off, not rounded. With 2 places,
+                                    // "12.3456" becomes "12.34". The cut uses the place count that
+                                    // chose the style: the cell's own, else the column's.
+                                    if (strValue.Contains(".") && strValue.Substring(strValue.IndexOf(".") + 1).Length > nDeclength)
                                     {
                                         string strtemp = strValue.Substring(strValue.IndexOf(".") + 1);
-                                        strValue = strValue.Substring(0, strValue.IndexOf(".") + 1) + strtemp.Substring(0, SS1.ColumnDeclength);
+                                        strValue = strValue.Substring(0, strValue.IndexOf(".") + 1) + strtemp.Substring(0, nDeclength);
                                     }
                                 }
                             }
@@ -819,9 +824,10 @@ namespace GarteLin.Minenor.Common.SheetExcel
                             }
 
 
-                            // Data cells are placed by grid column index, counting hidden columns,
-                            // the same rule as the single-row header.
-                            cell.CellReference = GetReferenceString(ii + 1);
+                            // Data cells are placed by visible-column count, the same rule as
+                            // the headers.
+                            cell.CellReference = GetEngString(ncol) + rowIndex;
+                            ncol = ncol + 1;
                             writer.WriteElement(cell);
                         }
                     }
@@ -875,6 +881,7 @@ namespace GarteLin.Minenor.Common.SheetExcel
                                 else
                                 {
                                     strValue = BaseUtil.BaseUtil.toString(SS1.SS.Sheets[m_ActiveSheetIndex].Cells[i, ii].Value);
+                                    int nDeclength = SS1.ActiveCellType.GetHashCode() > 0 ? SS1.ActiveCellDecimalPlaces : SS1.ColumnDeclength;
                                     if (SS1.ActiveCellType.GetHashCode() > 0)
                                     {
                                         cell.StyleIndex = (uint)SS1.ActiveCellDecimalPlaces + 4;
@@ -885,10 +892,10 @@ namespace GarteLin.Minenor.Common.SheetExcel
                                     }
                                     cell.DataType = CellValues.Number;
 
-                                    if (strValue.Contains(".") && strValue.Substring(strValue.IndexOf(".") + 1).Length > SS1.ColumnDeclength)
+                                    if (strValue.Contains(".") && strValue.Substring(strValue.IndexOf(".") + 1).Length > nDeclength)
                                     {
                                         string strtemp = strValue.Substring(strValue.IndexOf(".") + 1);
-                                        strValue = strValue.Substring(0, strValue.IndexOf(".") + 1) + strtemp.Substring(0, SS1.ColumnDeclength);
+                                        strValue = strValue.Substring(0, strValue.IndexOf(".") + 1) + strtemp.Substring(0, nDeclength);
                                     }
                                 }
                             }
@@ -1137,7 +1144,7 @@ namespace GarteLin.Minenor.Common.SheetExcel
                         _titTitle.CellValue = new DocumentFormat.OpenXml.Spreadsheet.CellValue(title);
                         _titTitle.StyleIndex = 3;
                         
-                        _titTitle.CellReference = GetReferenceString(1);
+                        _titTitle.CellReference = GetReferenceString(1) + _sheetNum;
                         _titRow.AppendChild(_titTitle);
 
                         _sheetData.AppendChild(_titRow);
