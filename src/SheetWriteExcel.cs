@@ -380,6 +380,8 @@ namespace GarteLin.Minenor.Common.SheetExcel
                     writer.WriteStartElement(new Columns());
                     for (int ii = SS1.StartCol; ii < SS1.EndCol + 1; ii++)
                     {
+                        // Hidden columns get no cells, so they get no width either.
+                        if (SS1.SS.Sheets[m_ActiveSheetIndex].Columns[ii].Visible == false) continue;
                         List<OpenXmlAttribute> ColumnMitems = new List<OpenXmlAttribute>();
                         
                         // Grid width in pixels is divided by 5.95 to get Excel character units.
@@ -716,8 +718,7 @@ namespace GarteLin.Minenor.Common.SheetExcel
                             {
                                 // Date-time text is parsed with the exact user date pattern plus
                                 // "tt hh:mm:ss" under the current culture. Text that does not
-                                // match throws, and the catch below then ends the data loop for
-                                // the rest of the sheet.
+                                // match is written as it stands.
                                 if (!String.IsNullOrWhiteSpace(SS1.SS.Sheets[m_ActiveSheetIndex].Cells[i, ii].Text))
                                 {
                                     string strFormat;
@@ -738,7 +739,8 @@ namespace GarteLin.Minenor.Common.SheetExcel
                                     // The full export writes the date-time back out as text, so
                                     // Excel does not treat it as a date. The selection export
                                     // writes it as a number instead.
-                                    strValue = DateTime.ParseExact(SS1.SS.Sheets[m_ActiveSheetIndex].Cells[i, ii].Text, strFormat, culture).ToString(strFormat);
+                                    DateTime dtValue;
+                                    strValue = DateTime.TryParseExact(SS1.SS.Sheets[m_ActiveSheetIndex].Cells[i, ii].Text, strFormat, culture, DateTimeStyles.None, out dtValue) ? dtValue.ToString(strFormat) : SS1.SS.Sheets[m_ActiveSheetIndex].Cells[i, ii].Text;
                                     
                                     cell.DataType = CellValues.String;
                                 }
@@ -962,10 +964,21 @@ namespace GarteLin.Minenor.Common.SheetExcel
 
                                     // The date-time is stored as an OLE Automation day number in
                                     // invariant form, so Excel treats it as a real date. Style 24
-                                    // shows it with the date pattern plus AM/PM time.
-                                    strValue = System.DateTime.ParseExact(SS1.SS.Sheets[m_ActiveSheetIndex].Cells[i, ii].Text, strFormat, System.Globalization.CultureInfo.CurrentUICulture.DateTimeFormat).ToOADate().ToString(CultureInfo.InvariantCulture);
-                                    cell.DataType = new EnumValue<CellValues>(CellValues.Number);
-                                    cell.StyleIndex = 24;
+                                    // shows it with the date pattern plus AM/PM time. Text that
+                                    // does not match is written as it stands.
+                                    System.DateTime dtValue;
+                                    if (System.DateTime.TryParseExact(SS1.SS.Sheets[m_ActiveSheetIndex].Cells[i, ii].Text, strFormat, System.Globalization.CultureInfo.CurrentUICulture.DateTimeFormat, DateTimeStyles.None, out dtValue))
+                                    {
+                                        strValue = dtValue.ToOADate().ToString(CultureInfo.InvariantCulture);
+                                        cell.DataType = new EnumValue<CellValues>(CellValues.Number);
+                                        cell.StyleIndex = 24;
+                                    }
+                                    else
+                                    {
+                                        strValue = SS1.SS.Sheets[m_ActiveSheetIndex].Cells[i, ii].Text;
+                                        cell.StyleIndex = 1;
+                                        cell.DataType = CellValues.InlineString;
+                                    }
                                 }
                             }
                             else if (nCellType == 19)
@@ -1622,10 +1635,10 @@ namespace GarteLin.Minenor.Common.SheetExcel
                             if (SS1.SS.Sheets[m_ActiveSheetIndex].Columns.Count < item.Column + item.ColumnCount)
                             {
                                 // This break runs only when the span reaches past the last column.
-                                // In that case the count is rewritten before the hidden-column
-                                // loop has finished, so any hidden columns after this point are
-                                // not subtracted.
-                                item.ColumnCount = item.Column + item.ColumnCount - SS1.SS.Sheets[m_ActiveSheetIndex].Columns.Count;
+                                // In that case the count is cut to the columns that remain before
+                                // the hidden-column loop has finished, so any hidden columns after
+                                // this point are not subtracted.
+                                item.ColumnCount = SS1.SS.Sheets[m_ActiveSheetIndex].Columns.Count - item.Column;
                                 break;
                             }
                             if (SS1.SS.Sheets[m_ActiveSheetIndex].Columns[ii].Visible == false) ColumnCount += 1;
@@ -1856,7 +1869,7 @@ namespace GarteLin.Minenor.Common.SheetExcel
                 new NumberingFormat()
                 {
                     NumberFormatId = UInt32Value.FromUInt32(9),
-                    FormatCode = StringValue.FromString(strDateFormat+ " AM/PM hh: mm:ss")
+                    FormatCode = StringValue.FromString(strDateFormat+ " AM/PM hh:mm:ss")
                 }
                 );
             // Count is set from the number of child formats so the collection reports its real

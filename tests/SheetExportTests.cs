@@ -94,12 +94,14 @@ namespace GarteLin.Minenor.Common.Tests
         }
 
         [Theory]
-        [InlineData(1, 0, 2, 1, "b1|c1")]
-        [InlineData(1, -1, 1, -1, "b1,b2,b3")]
-        [InlineData(-1, 1, -1, 1, "a2|b2|c2")]
-        public void SelectionExportWritesTheBlockOrWidensWholeRowsAndColumns(int row, int col, int rowCount, int colCount, string expected)
+        [InlineData(1, 0, 2, 1, "b1|c1", "20")]
+        [InlineData(1, -1, 1, -1, "b1,b3", "20,60")]
+        [InlineData(-1, 2, -1, 1, "a3|b3|c3", "60")]
+        public void SelectionExportWritesTheBlockOrWidensWholeRowsAndColumns(int row, int col, int rowCount, int colCount, string expected, string widths)
         {
             AKSpreadFarPoint grid = Grid(6, "A", "B", "C");
+            grid.SS.ActiveSheet.Columns[1].Visible = false;
+            for (int c = 0; c < 3; c++) grid.SS.ActiveSheet.Columns[c].Width = 119 * (c + 1);
             for (int r = 0; r < 3; r++)
             {
                 for (int c = 0; c < 3; c++) grid.SS.ActiveSheet.Cells[r, c].Value = (char)('a' + r) + (c + 1).ToString();
@@ -110,6 +112,8 @@ namespace GarteLin.Minenor.Common.Tests
 
             Assert.Equal(expected, string.Join("|", Values(sheet).Select(r => string.Join(",", r))));
             Assert.All(sheet.Descendants<Column>(), c => Assert.Equal(c.Min.Value, c.Max.Value));
+            // A hidden column has no width, so each width stays over its own column.
+            Assert.Equal(widths, string.Join(",", sheet.Descendants<Column>().Select(c => c.Width.Value)));
         }
 
         [Fact]
@@ -197,20 +201,27 @@ namespace GarteLin.Minenor.Common.Tests
             BaseUtil.BaseUtil.DateSeparatorType = "-";
             DateTime when = new DateTime(2026, 12, 1, 14, 30, 5);
             string text = when.ToString("yyyy-MM-dd tt hh:mm:ss", CultureInfo.CurrentCulture);
-            AKSpreadFarPoint grid = Grid(2, "When", "Name");
+            string other = when.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
+            AKSpreadFarPoint grid = Grid(3, "When", "Name");
             SetColumn(grid, 0, emCellType.DateTime);
             grid.SS.ActiveSheet.Cells[0, 0].Value = text;
-            grid.SS.ActiveSheet.Cells[0, 1].Value = "x";
+            grid.SS.ActiveSheet.Cells[1, 0].Value = other;
+            grid.SS.ActiveSheet.Cells[2, 1].Value = "y";
             SheetWriteExcel excel = new SheetWriteExcel();
 
-            Cell full = Cells(ReadSheet(Export(grid, excel).path))["A3"];
-            grid.SS.ActiveSheet.AddSelection(0, 0, 1, 2);
-            Cell selected = ReadSheet(Export(grid, excel).path).Descendants<Cell>().First();
+            var (path, shown) = Export(grid, excel);
+            var full = Cells(ReadSheet(path));
+            grid.SS.ActiveSheet.AddSelection(0, 0, 3, 2);
+            Worksheet selection = ReadSheet(Export(grid, excel).path);
+            string[][] selected = Values(selection);
 
-            Assert.Equal(text, full.InnerText);
-            Assert.Equal(CellValues.String, full.DataType.Value);
-            Assert.Equal(when.ToOADate().ToString(CultureInfo.InvariantCulture), selected.InnerText);
-            Assert.Equal(24U, selected.StyleIndex.Value);
+            Assert.Equal(text, full["A3"].InnerText);
+            Assert.Equal(CellValues.String, full["A3"].DataType.Value);
+            Assert.Equal(when.ToOADate().ToString(CultureInfo.InvariantCulture), selected[0][0]);
+            Assert.Equal(24U, selection.Descendants<Cell>().First().StyleIndex.Value);
+            // Text off the user's pattern is written as it stands, and the rows after it are kept.
+            Assert.Equal(new[] { other, "y", other, "y" }, new[] { full["A4"].InnerText, full["B5"].InnerText, selected[1][0], selected[2][1] });
+            Assert.All(shown, message => Assert.Contains("Access denied", message));
         }
 
         [Fact]
